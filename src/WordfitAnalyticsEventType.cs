@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// ----------------------------------------------------------------------
+
+public enum WordfitAnalyticsEventType {
+	SELBOARD_SHOW_INTERSTITIAL
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds Text elements set in the editor.
+/// </summary>
+public class WordfitTranslationElementsPool : MonoBehaviour {
+	
+	public Text[] translationElements;
+}
