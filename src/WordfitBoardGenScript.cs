@@ -263,11 +263,11 @@ public class WordfitBoardGenScript : MonoBehaviour {
 
 	WordfitBoardSymbolType GetRandomSymbolTypeForMode(WordfitPlayModeType selectedPlayMode) {
 		switch (selectedPlayMode) {
-			case WordfitPlayModeType.LETTERS:
+			case WordfitPlayModeType.WORDS:
 				return WordfitBoardSymbolType.LETTER;
 			case WordfitPlayModeType.NUMBERS:
 				return WordfitBoardSymbolType.NUMBER;
-			case WordfitPlayModeType.MIXED:
+			case WordfitPlayModeType.SYMBOLS:
 			default:
                 if (isForcedSymbol == true) {
                     return selectedForceSymbolType;

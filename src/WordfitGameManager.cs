@@ -67,6 +67,7 @@ public class WordfitGameManager : MonoBehaviour
                     // InitializeManagers runs after the sound component is attached, so the sound
                     // component is already there when prefs are loaded.
                     _instance.InitializeManagers();
+                    _instance.isNewExecution = true;
 
                     singletonObject.name = "WordfitGameManager";
 

@@ -390,7 +390,7 @@ public class WordfitMatchUITopBar : MonoBehaviour
                 {
                     currentLine = slot.startLine + x;
                 }
-                WordfitMatchGridSquare squareToFade = this.linkMatchUI.GetWorldGridSquare(currentLine, currentCol);
+                WordfitWorldSquare squareToFade = this.linkMatchUI.GetWorldGridSquare(currentLine, currentCol);
                 squareToFade.SetSquareHighlightFadedOut();
             }
         }
@@ -416,7 +416,7 @@ public class WordfitMatchUITopBar : MonoBehaviour
                 {
                     currentLine = slot.startLine + x;
                 }
-                WordfitMatchGridSquare squareToFade = this.linkMatchUI.GetWorldGridSquare(currentLine, currentCol);
+                WordfitWorldSquare squareToFade = this.linkMatchUI.GetWorldGridSquare(currentLine, currentCol);
                 squareToFade.ResetHighlightOfSquare();
             }
         }

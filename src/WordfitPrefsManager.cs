@@ -18,6 +18,7 @@ public class WordfitPrefsManager
     /// </summary>
     private readonly string PREF_BOARD_MIDDLE_ELEM_NUMBER_PREFIX = "PREF_PAGE_NUMBER_";
     private readonly string PREF_NUM_MATCHES_FINISHED = "PREF_NUM_MATCHES_FINISHED";
+    private readonly string PREF_NUM_EXECUTIONS = "PREF_NUM_EXECUTIONS";
 
     public WordfitPrefsManager (WordfitGameManager wordGame)
     {
@@ -159,5 +160,11 @@ public class WordfitPrefsManager
     {
         int currValue = PlayerPrefs.GetInt(this.PREF_NUM_MATCHES_FINISHED, 0);
         PlayerPrefs.SetInt(this.PREF_NUM_MATCHES_FINISHED, currValue + 1);
+    }
+
+    public void IncrementNumberOfExecutions()
+    {
+        int currValue = PlayerPrefs.GetInt(this.PREF_NUM_EXECUTIONS, 0);
+        PlayerPrefs.SetInt(this.PREF_NUM_EXECUTIONS, currValue + 1);
     }
 }

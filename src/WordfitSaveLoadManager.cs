@@ -48,10 +48,10 @@ public class WordfitSaveLoadManager
 	
 	/// <summary>
 	/// Key is "Diff;Mode;Lang;" plus "Num;" when boardNum is 0 or more, e.g.
-	/// "EASY;MODE_QUIZ;EN;12;". A negative boardNum leaves the number off, so the key matches every
+	/// "EASY;WORDS;EN;12;". A negative boardNum leaves the number off, so the key matches every
 	/// board of that kind.
 	/// </summary>
-	private string BuildStaticBoardKey (int boardNum, WordfitDifficultyType boardDiff, WordfitPlayModeType playMode, WordfitLanguageType langType)
+	public static string BuildStaticBoardKey (int boardNum, WordfitDifficultyType boardDiff, WordfitPlayModeType playMode, WordfitLanguageType langType)
 	{
 		string boardKey = boardDiff.ToString()+";"+
 							playMode.ToString()+";"+
@@ -103,9 +103,9 @@ public class WordfitSaveLoadManager
 	
 	public void CreateMatch(int boardNum, WordfitDifficultyType boardDiff, WordfitPlayModeType boardPlayMode, WordfitLanguageType boardLangType)
 	{
-		// Only quiz boards exist per language; other modes always load the English data whatever
+		// Only words boards exist per language; other modes always load the English data whatever
 		// language was passed.
-		if(boardPlayMode != WordfitPlayModeType.MODE_QUIZ)
+		if(boardPlayMode != WordfitPlayModeType.WORDS)
 		{
 			boardLangType = WordfitLanguageType.EN;//ENGLISH BY DEFAULT
 		}
@@ -200,7 +200,7 @@ public class WordfitSaveLoadManager
 	
 	private string GetBoardFilenameForKey(bool isHeader, WordfitDifficultyType diffType, WordfitPlayModeType playMode, WordfitLanguageType langType)
 	{
-		// Resource names are lower-cased enum names, e.g. "boardheader_easy_mode_quiz_en".
+		// Resource names are lower-cased enum names, e.g. "boardheader_easy_words_en".
 		string resPathBoardHeaders = "boardheader_"+ diffType.ToString().ToLower()
 										+"_" + playMode.ToString().ToLower()
 										+"_" + langType.ToString().ToLower();
