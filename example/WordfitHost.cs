@@ -205,7 +205,7 @@ public class WordfitHost
             float y = camera.WorldToScreenPoint(new Vector3(0, current.ConvertGridLineToWorldY(line))).y;
             s.AppendLine(("line " + line + " y=" + Math.Round(y)).PadRight(14) + row.ToString().TrimEnd());
         }
-        s.AppendLine("words on the bar: " + string.Join(" ", live.OfType<WordfitWordOnPanel>().Where(w => w.transform.parent != match.linkWordDragArea.transform).Select(w => {
+        s.AppendLine("words on the bar: " + string.Join(" ", live.OfType<WordfitWordOnPanel>().Where(w => w.transform.parent != null && w.transform.parent != match.linkWordDragArea.transform).Select(w => {
             Text text = w.GetComponentInChildren<Text>();
             string shown = text != null && text.enabled ? text.text : new string(w.linkGroupForSymbols.transform.Cast<Transform>().Select(i => SymbolOf(i.GetComponent<Image>().sprite)).ToArray());
             Vector3 p = w.transform.position;
