@@ -54,9 +54,9 @@ public class WordfitHost
     {
         for (int i = 0; i < count && !HasQuit; i++)
         {
-            string scene = Engine.activeScene;
+            int scenes = Engine.scenesLoaded;
             Engine.RunFrame();
-            if (scene != Engine.activeScene) Engine.RunFrame();
+            if (scenes != Engine.scenesLoaded) Engine.RunFrame();
         }
     }
 

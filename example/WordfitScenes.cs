@@ -206,6 +206,7 @@ public static class WordfitScenes
         RectTransform top = UI("TopPanel", canvas, 0, 880, 1080, 160, typeof(Image));
         bar.linkClockText = Label("Clock", top, "00:00", 0, 0, 300, 80, false);
         bar.linkRubberButton = MakeButton("ButtonRubber", top, null, -420, 0, 140, 120, bar, "HandleClickRubber").GetComponent<Image>();
+        bar.linkRubberButton.gameObject.SetActive(false);
         MakeButton("ButtonOptions", top, "Options", 380, 0, 260, 120, panels, "HandleClickedShowOptionsPanel");
         match.linkTopPanel = top.gameObject;
 

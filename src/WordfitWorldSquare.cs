@@ -365,9 +365,9 @@ public class WordfitWorldSquare : MonoBehaviour {
         refImage.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
     }
 
-    // Called by the hint system - resets the currently used highlighting in any square (e.g. the 'fadeout' used by the hints and the other hint messages)
+    // Called by the hint system - resets the currently used highlighting in any square (e.g. the 'fadeout' used by the hints and the other hint messages), keeping a drag highlight
     public void ResetHighlightOfSquare() {
-        GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
+        GetComponent<SpriteRenderer>().color = GetColorOfCurrentHighlightMode();
     }
     public void SetSquareHighlightFadedOut() {
         GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0.7f);

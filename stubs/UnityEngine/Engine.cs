@@ -320,7 +320,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static string activeScene, pendingScene;
         internal static bool building, quitRequested;
-        internal static int frameCount, exceptionCount;
+        internal static int frameCount, exceptionCount, scenesLoaded;
 
         /// <summary>Ends every object and timer, for a new run in the same process.</summary>
         internal static void Reset()
@@ -340,6 +340,7 @@ namespace UnityEngine
         {
             foreach (GameObject g in objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToList()) DestroyNow(g);
             activeScene = sceneName;
+            scenesLoaded++;
             building = true;
             try { sceneBuilders[sceneName](); }
             finally { building = false; }
