@@ -121,8 +121,8 @@ public class SelectBoardTests : GameTest
         Assert.Contains("[open url] market://details?id=", Printed);
         Assert.False(Game.IsPendingRateTheGame());
 
-        Game.isPendingAnimateStarToBoardNum = 1;
         host.Click("ButtonBack");
+        Game.isPendingAnimateStarToBoardNum = 1;
         host.Click("ButtonEasy");
         host.Frames(30 * 5);
         Assert.False(Shown("PanelRateTheGame"));
@@ -140,5 +140,22 @@ public class SelectBoardTests : GameTest
 
         Assert.False(Shown("PanelRateTheGame"));
         Assert.DoesNotContain("[open url]", Printed);
+    }
+
+    [Fact]
+    public void ALoadedInterstitialShowsEverySecondTimeTheBoardListReachesItsPoint()
+    {
+        host.Frames(30 * 14);
+        Game.isPendingAnimateStarToBoardNum = 1;
+        host.Click("ButtonEasy");
+        host.Frames(30 * 5);
+        Assert.DoesNotContain("[ads] interstitial shown", Printed);
+
+        host.Click("ButtonBack");
+        Game.isPendingAnimateStarToBoardNum = 1;
+        host.Click("ButtonEasy");
+        host.Frames(30 * 5);
+        Assert.Contains("[analytics] SELBOARD_SHOW_INTERSTITIAL", Printed);
+        Assert.Contains("[ads] interstitial shown", Printed);
     }
 }
