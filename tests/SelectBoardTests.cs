@@ -107,13 +107,19 @@ public class SelectBoardTests : GameTest
         Assert.False(Shown("PanelRateTheGame"));
     }
 
+    /// <summary>Opens the easy board list as after finishing its board 1, up to the rate prompt or the interstitial chance.</summary>
+    private void StarFliesOnTheBoardList()
+    {
+        Game.isPendingAnimateStarToBoardNum = 1;
+        host.Click("ButtonEasy");
+        host.Frames(30 * 5);
+    }
+
     [Fact]
     public void TheRatePromptComesWhenDueAndAcceptingOpensTheStoreOnce()
     {
         PlayerPrefs.SetInt("PREF_NUM_MATCHES_FINISHED", 4);
-        Game.isPendingAnimateStarToBoardNum = 1;
-        host.Click("ButtonEasy");
-        host.Frames(30 * 5);
+        StarFliesOnTheBoardList();
 
         Assert.True(Shown("PanelRateTheGame"));
         host.Click("ButtonRateAccept");
@@ -122,9 +128,7 @@ public class SelectBoardTests : GameTest
         Assert.False(Game.IsPendingRateTheGame());
 
         host.Click("ButtonBack");
-        Game.isPendingAnimateStarToBoardNum = 1;
-        host.Click("ButtonEasy");
-        host.Frames(30 * 5);
+        StarFliesOnTheBoardList();
         Assert.False(Shown("PanelRateTheGame"));
     }
 
@@ -132,9 +136,7 @@ public class SelectBoardTests : GameTest
     public void RejectingTheRatePromptClosesIt()
     {
         PlayerPrefs.SetInt("PREF_NUM_MATCHES_FINISHED", 4);
-        Game.isPendingAnimateStarToBoardNum = 1;
-        host.Click("ButtonEasy");
-        host.Frames(30 * 5);
+        StarFliesOnTheBoardList();
 
         host.Click("ButtonRateReject");
 
@@ -146,15 +148,11 @@ public class SelectBoardTests : GameTest
     public void ALoadedInterstitialShowsEverySecondTimeTheBoardListReachesItsPoint()
     {
         host.Frames(30 * 14);
-        Game.isPendingAnimateStarToBoardNum = 1;
-        host.Click("ButtonEasy");
-        host.Frames(30 * 5);
+        StarFliesOnTheBoardList();
         Assert.DoesNotContain("[ads] interstitial shown", Printed);
 
         host.Click("ButtonBack");
-        Game.isPendingAnimateStarToBoardNum = 1;
-        host.Click("ButtonEasy");
-        host.Frames(30 * 5);
+        StarFliesOnTheBoardList();
         Assert.Contains("[analytics] SELBOARD_SHOW_INTERSTITIAL", Printed);
         Assert.Contains("[ads] interstitial shown", Printed);
     }
