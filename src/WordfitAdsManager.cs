@@ -18,6 +18,9 @@ public class WordfitAdsManager
     private IBannerClient bannerClient;
     private readonly AdSize bannerSize = AdSize.Banner;
     private bool isBannerLoaded;
+    /// <summary>
+    /// Set only once the banner is loaded, so it also means visible.
+    /// </summary>
     private bool isBannerShowing;
     private bool isBannerHiddenByPlayer;
 
@@ -85,10 +88,6 @@ public class WordfitAdsManager
         this.isBannerShowing = false;
     }
 
-    private bool IsBannerVisible()
-    {
-        return this.isBannerLoaded && this.isBannerShowing;
-    }
 
     /// <summary>
     /// The share of the screen's height that the banner covers, 0 while it is not visible.
@@ -100,7 +99,7 @@ public class WordfitAdsManager
             return UnityEngine.Random.Range(0.03f, 0.15f);
         }
 
-        if (!this.IsBannerVisible())
+        if (!this.isBannerShowing)
         {
             return 0f;
         }
@@ -110,7 +109,7 @@ public class WordfitAdsManager
 
     public bool ShouldShowHideBannerButton()
     {
-        return this.IsBannerVisible();
+        return this.isBannerShowing;
     }
 
     /// <summary>

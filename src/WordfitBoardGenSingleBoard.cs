@@ -130,7 +130,6 @@ public class WordfitBoardGenSingleBoard {
 	/// of its own direction. Fills the slot's forced letters from the squares it crosses.
 	/// </summary>
 	bool IsSlotAllowed(WordfitBoardGenPossibleSlot slot) {
-		WordfitPlacementInterface placement = slot;
 		int stepLine = slot.isHoriz ? 0 : 1;
 		int stepCol = slot.isHoriz ? 1 : 0;
 
@@ -142,7 +141,7 @@ public class WordfitBoardGenSingleBoard {
 		}
 
 		int charIndex = 0;
-		foreach (WordfitBoardGenPosition square in GetSquares(placement)) {
+		foreach (WordfitBoardGenPosition square in GetSquares(slot)) {
 			if (!IsInsideBoard(square.line, square.col)) {
 				return false;
 			}

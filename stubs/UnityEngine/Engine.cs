@@ -73,6 +73,9 @@ namespace UnityEngine
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && !isDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
+        /// <summary>Active and in the scene: prefabs the host made stay out until instantiated.</summary>
+        internal bool IsLive { get { return activeInHierarchy && !transform.Root.gameObject.isPrefab; } }
+
         internal Component Attach(Component c)
         {
             c.owner = this;
@@ -119,7 +122,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && !g.transform.Root.gameObject.isPrefab);
+            return Engine.objects.FirstOrDefault(g => g.name == name && g.IsLive);
         }
     }
 
@@ -320,7 +323,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static string activeScene, pendingScene;
         internal static bool building, quitRequested;
-        internal static int frameCount, exceptionCount, scenesLoaded;
+        internal static int frameCount, scenesLoaded;
 
         /// <summary>Ends every object and timer, for a new run in the same process.</summary>
         internal static void Reset()
@@ -331,7 +334,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             activeScene = pendingScene = null;
             quitRequested = false;
-            frameCount = exceptionCount = 0;
+            frameCount = 0;
             Time.time = Time.realtimeSinceStartup = 0;
             Time.deltaTime = 1f / 30f;
         }
@@ -352,7 +355,7 @@ namespace UnityEngine
         /// <summary>Awake for the components that have not had it, on an active object outside the prefabs.</summary>
         internal static void Wake(GameObject g)
         {
-            if (building || !g.activeInHierarchy || g.transform.Root.gameObject.isPrefab) return;
+            if (building || !g.IsLive) return;
             foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList())
             {
                 if (b.awoken || b.isDestroyed) continue;
@@ -364,7 +367,7 @@ namespace UnityEngine
 
         internal static List<Component> LiveComponents()
         {
-            return objects.Where(g => g.activeInHierarchy && !g.transform.Root.gameObject.isPrefab)
+            return objects.Where(g => g.IsLive)
                 .SelectMany(g => g.components).Where(c => !c.isDestroyed).ToList();
         }
 
@@ -382,13 +385,7 @@ namespace UnityEngine
             }
             if (m == null) return;
             try { m.Invoke(b, null); }
-            catch (TargetInvocationException e) { Report(e.InnerException); }
-        }
-
-        internal static void Report(Exception e)
-        {
-            exceptionCount++;
-            Debug.LogException(e);
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         /// <summary>Runs a coroutine to its next yield and files it under what it waits for.</summary>
@@ -397,7 +394,7 @@ namespace UnityEngine
             routines.Remove(c);
             bool more;
             try { more = c.routine.MoveNext(); }
-            catch (Exception e) { Report(e); return; }
+            catch (Exception e) { Debug.LogException(e); return; }
             if (!more) return;
             object wait = c.routine.Current;
             c.atEndOfFrame = wait is WaitForEndOfFrame;

@@ -38,7 +38,7 @@ namespace UnityEngine.Events
                 if (call.Key == null) continue;
                 MethodInfo m = call.Key.GetType().GetMethod(call.Value, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
                 try { m.Invoke(call.Key, null); }
-                catch (TargetInvocationException e) { Engine.Report(e.InnerException); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
         }
     }
