@@ -144,8 +144,13 @@ public class WordfitHost
 
     private static bool IsUnder<T>(Transform t) where T : Component
     {
-        for (; t != null; t = t.parent) if (t.GetComponent<T>() != null) return true;
-        return false;
+        return NearestAbove<T>(t) != null;
+    }
+
+    private static T NearestAbove<T>(Transform t) where T : Component
+    {
+        for (; t != null; t = t.parent) if (t.GetComponent<T>() != null) return t.GetComponent<T>();
+        return null;
     }
 
     private static string PathOf(Component c)
@@ -166,8 +171,8 @@ public class WordfitHost
         s.AppendLine("== " + Engine.activeScene + " at " + Time.realtimeSinceStartup.ToString("0.0", CultureInfo.InvariantCulture) + " s");
         s.AppendLine("texts: " + string.Join(" | ", live.OfType<Text>().Where(t => t.enabled && t.text.Length > 0 && !IsUnder<Button>(t.transform) && !IsUnder<WordfitWordOnPanel>(t.transform)).Select(t => PathOf(t) + " \"" + t.text + "\"").ToArray()));
         s.AppendLine("buttons: " + string.Join(" ", live.OfType<Button>().Where(b => b.GetComponent<WordfitWordOnPanel>() == null).Select(b => {
-            Text label = b.GetComponentInChildren<Text>();
-            return b.name + (label == null || label.text.Length == 0 ? string.Empty : "[" + label.text + "]");
+            string label = string.Join(" ", live.OfType<Text>().Where(t => t.enabled && t.text.Length > 0 && NearestAbove<Button>(t.transform) == b).Select(t => t.text).ToArray());
+            return b.name + (label.Length == 0 ? string.Empty : "[" + label + "]");
         }).ToArray()));
         s.AppendLine("pictures: " + string.Join(" ", live.OfType<Image>().Where(i => i.sprite != null && i.color.a > 0 && !IsUnder<WordfitWordOnPanel>(i.transform) && i.GetComponent<Button>() == null).Select(i => PathOf(i) + "(" + i.sprite.name + ")").ToArray()));
         WordfitMatchUIScript match = live.OfType<WordfitMatchUIScript>().FirstOrDefault();
