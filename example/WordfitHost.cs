@@ -149,8 +149,9 @@ public class WordfitHost
 
     private static T NearestAbove<T>(Transform t) where T : Component
     {
-        for (; t != null; t = t.parent) if (t.GetComponent<T>() != null) return t.GetComponent<T>();
-        return null;
+        T found = null;
+        for (; t != null && found == null; t = t.parent) found = t.GetComponent<T>();
+        return found;
     }
 
     private static string PathOf(Component c)
@@ -169,9 +170,10 @@ public class WordfitHost
         StringBuilder s = new StringBuilder();
         List<Component> live = Engine.LiveComponents();
         s.AppendLine("== " + Engine.activeScene + " at " + Time.realtimeSinceStartup.ToString("0.0", CultureInfo.InvariantCulture) + " s");
-        s.AppendLine("texts: " + string.Join(" | ", live.OfType<Text>().Where(t => t.enabled && t.text.Length > 0 && !IsUnder<Button>(t.transform) && !IsUnder<WordfitWordOnPanel>(t.transform)).Select(t => PathOf(t) + " \"" + t.text + "\"").ToArray()));
+        ILookup<Button, Text> textsByButton = live.OfType<Text>().Where(t => t.enabled && t.text.Length > 0).ToLookup(t => NearestAbove<Button>(t.transform));
+        s.AppendLine("texts: " + string.Join(" | ", textsByButton[null].Where(t => !IsUnder<WordfitWordOnPanel>(t.transform)).Select(t => PathOf(t) + " \"" + t.text + "\"").ToArray()));
         s.AppendLine("buttons: " + string.Join(" ", live.OfType<Button>().Where(b => b.GetComponent<WordfitWordOnPanel>() == null).Select(b => {
-            string label = string.Join(" ", live.OfType<Text>().Where(t => t.enabled && t.text.Length > 0 && NearestAbove<Button>(t.transform) == b).Select(t => t.text).ToArray());
+            string label = string.Join(" ", textsByButton[b].Select(t => t.text).ToArray());
             return b.name + (label.Length == 0 ? string.Empty : "[" + label + "]");
         }).ToArray()));
         s.AppendLine("pictures: " + string.Join(" ", live.OfType<Image>().Where(i => i.sprite != null && i.color.a > 0 && !IsUnder<WordfitWordOnPanel>(i.transform) && i.GetComponent<Button>() == null).Select(i => PathOf(i) + "(" + i.sprite.name + ")").ToArray()));
