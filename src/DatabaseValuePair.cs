@@ -70,7 +70,9 @@ public class DatabaseValuePair {
 
 			// Suporta tanto Int (inclui boolean representation) quanto Floats quando a chamada for getValues()
 			System.Object unknownVal = currentKeyVal.Value;
-			string refString = unknownVal.ToString();
+			// Numbers are written with the invariant culture, so a float keeps its '.' and the
+			// comma-separated list keeps one value a column.
+			string refString = Convert.ToString(unknownVal, System.Globalization.CultureInfo.InvariantCulture);
 
 			bool isStringType = unknownVal is String;
 			if (isStringType) {

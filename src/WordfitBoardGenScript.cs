@@ -45,9 +45,10 @@ public class WordfitBoardGenScript : MonoBehaviour {
 			return;
 		}
 		
-		// Only lines and columns are set here; word size limits and hints are not reset from
-		// difficulty for batches, unlike the single-board preview.
+		// Lines, columns, word size limits and hints are set from the difficulty, as for the
+		// single-board preview.
 		AdjustCurrentBoardLinesColsByDifficulty();
+		AdjustWordSizeAndHintsFromDifficulty();
 	
 		var rawBoardWordsList = new List<WordfitRawBoardWord>[batchNumBoardsToGenerate];
 		var rawBoardHeaderList = new WordfitRawBoardHeader[batchNumBoardsToGenerate];
@@ -294,10 +295,10 @@ public class WordfitBoardGenScript : MonoBehaviour {
 			return;
 		}
 		
-		// Symbol dictionaries are tagged EN so that a later LETTER request in English does not
-		// reload and keeps this symbol set; other languages force a reload.
+		// A symbol dictionary does not count as a loaded language dictionary, so a later LETTER
+		// request loads the real one again.
 		currentLoadedDictionaryType = WordfitLanguageType.EN;
-		isLoadedDictionary = true;
+		isLoadedDictionary = false;
 		
 		int countOfSymbols = GetCountOfSybolsOfType(boardSymbolType);
 

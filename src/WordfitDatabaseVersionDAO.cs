@@ -33,7 +33,6 @@ public class WordfitDatabaseVersionDAO
     public void SetDatabaseVersion(IDbConnection conn, int newVersion)
     {
         IDbCommand c = conn.CreateCommand();
-        c = conn.CreateCommand();
         // Deleting all rows first keeps the later SELECT returning one version.
         c.CommandText = "DELETE FROM " + TABLE_NAME + " ; ";
         c.ExecuteNonQuery();
@@ -41,6 +40,7 @@ public class WordfitDatabaseVersionDAO
         data.put("curr_version", newVersion);
         c.CommandText = "INSERT INTO " + TABLE_NAME + " ( " + data.getColumns() + " ) VALUES ( " + data.getValues() + " ) ";
         c.ExecuteNonQuery();
+        c.Dispose();
     }
 
     public int GetDatabaseVersion(IDbConnection conn)

@@ -107,9 +107,17 @@ public class WordfitGameManager : MonoBehaviour
     {
         if (_instance == null)
         {
-            // A scene-placed copy that wakes first becomes the instance; any later copy destroys
-            // itself, so only one manager survives across scenes.
+            // A scene-placed copy that wakes first becomes the instance and gets the sound
+            // component and the managers here, as the getter gives them to the copy it builds
+            // while it holds the lock; any later copy destroys itself, so only one manager
+            // survives across scenes.
             _instance = this;
+            if (!System.Threading.Monitor.IsEntered(_lock))
+            {
+                this.soundManager = this.gameObject.AddComponent<WordfitSoundManager>();
+                this.InitializeManagers();
+                this.isNewExecution = true;
+            }
             DontDestroyOnLoad(this.gameObject);
         }
         else

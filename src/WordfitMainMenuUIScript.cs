@@ -59,8 +59,7 @@ public class WordfitMainMenuUIScript : MonoBehaviour
 	}
 	/// <summary>
 	/// Rocks the image about z between roughly -5 and +5 degrees. eulerAngles.z is reported in
-	/// 0..360, so a small negative tilt reads as about 355, which is why the lower limit is tested
-	/// with &gt;= 355.
+	/// 0..360, so a negative tilt reads above 180 and the -5 limit is reached at 355 or below.
 	/// </summary>
 	private IEnumerator InfiniteLoopFloatMode(GameObject refObject) {
 		float nextUpdateAngleTime = 0;
@@ -73,10 +72,10 @@ public class WordfitMainMenuUIScript : MonoBehaviour
 				nextUpdateAngleTime = Time.realtimeSinceStartup + 0.5f;
 
 				// Check angle limits
-				if (refObject.transform.eulerAngles.z >= 5) {
+				if (refObject.transform.eulerAngles.z >= 5 && refObject.transform.eulerAngles.z < 180) {
 					currentTargetIsPositive = false;
 				}
-				if (refObject.transform.eulerAngles.z <= -5 || refObject.transform.eulerAngles.z >= 355) {
+				if (refObject.transform.eulerAngles.z > 180 && refObject.transform.eulerAngles.z <= 355) {
 					currentTargetIsPositive = true;
 				}
 			}

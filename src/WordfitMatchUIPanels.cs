@@ -24,8 +24,11 @@ public class WordfitMatchUIPanels : MonoBehaviour
 	void Start()
 	{
         this.wordGame = WordfitGameManager.INSTANCE;
-		// Start hides every panel, which also plays the button sound once as the scene opens.
-		this.HandleClickedCloseAllPanels();
+		// Start hides every panel, without the button sound of the close button.
+		this.linkPanelOptions.SetActive(false);
+		this.linkPanelTutorial.SetActive(false);
+		this.linkPanelConfirmRestart.SetActive(false);
+		this.linkPanelsContainer.SetActive(false);
 	}
 
 	// Update frame

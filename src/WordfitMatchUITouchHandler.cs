@@ -48,9 +48,8 @@ public class WordfitMatchUITouchHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs every frame; only the first touch's Began, Moved and Ended phases drive state, so
-    /// Stationary and Canceled phases change nothing and a canceled touch leaves the drag mode as
-    /// it was.
+    /// Runs every frame; only the first touch's Began, Moved and Ended phases drive state, and a
+    /// Canceled phase ends a drag as Ended does; Stationary phases change nothing.
     /// </summary>
     private void UpdateCheckTouches() {
         // Cancel if there is a modal showing at the moment, or if the match is over.
@@ -83,7 +82,7 @@ public class WordfitMatchUITouchHandler : MonoBehaviour {
             HandleStartedTouch();
         } else if (touch.phase == TouchPhase.Moved) {
             HandleDraggedTouch();
-        } else if (touch.phase == TouchPhase.Ended) {
+        } else if (touch.phase == TouchPhase.Ended || (touch.phase == TouchPhase.Canceled && mDragMode != WordfitDragMode.NOT_DRAGGING)) {
             HandleFinishedTouch();
         }
     }

@@ -97,9 +97,9 @@ public class WordfitPrefsManager
         DateTime tempLastDateTime = System.DateTime.Now;
         if(PlayerPrefs.HasKey(this.PREF_LAST_ASKED_RATE_GAME))
         {
-            // The date is saved with DateTime.ToString and parsed with Convert.ToDateTime, both of
-            // which follow the current culture.
-            tempLastDateTime = Convert.ToDateTime(PlayerPrefs.GetString(this.PREF_LAST_ASKED_RATE_GAME));
+            // The date is saved and parsed with the invariant culture, so a change of the device's
+            // locale reads the same date.
+            tempLastDateTime = Convert.ToDateTime(PlayerPrefs.GetString(this.PREF_LAST_ASKED_RATE_GAME), System.Globalization.CultureInfo.InvariantCulture);
         }
         else
         {
@@ -116,7 +116,7 @@ public class WordfitPrefsManager
     
     public void SetAskedRateTheGameNow()
     {
-        PlayerPrefs.SetString(this.PREF_LAST_ASKED_RATE_GAME, System.DateTime.Now.ToString());
+        PlayerPrefs.SetString(this.PREF_LAST_ASKED_RATE_GAME, System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         int previousCount = PlayerPrefs.GetInt(this.PREF_NUM_TIMES_ASKED_RATE, 0);
         PlayerPrefs.SetInt(this.PREF_NUM_TIMES_ASKED_RATE, previousCount + 1);
     }

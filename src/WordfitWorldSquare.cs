@@ -315,8 +315,8 @@ public class WordfitWorldSquare : MonoBehaviour {
         float animDelay = 0.4f;
         while (Time.realtimeSinceStartup < startTime + animDelay) {
             float timeElapsed = Time.realtimeSinceStartup - startTime;
-            // Before its start time the letter is held at scale 1, not at the base scale.
-            float currentScale = 1.0f;
+            // Before its start time the letter is held at the base scale.
+            float currentScale = baseLetterScaleValue;
             if (timeElapsed >= 0) {
                 // Shrinks linearly from base+1.6 to the base scale over 0.4 s, e.g. base 1 gives
                 // 2.6 at start and 1.8 halfway.

@@ -18,34 +18,42 @@ public class GeneratorTests : GameTest
     [Fact]
     public void OneBoardIsGeneratedOnScreen()
     {
-        WordfitBoardGenScript generator = OpenGenerator("MEDIUM");
+        WordfitBoardGenScript generator = OpenGenerator("MEDIUM", "SYMBOLS");
+        host.Click("ButtonGenerateBoard");
+        host.Run("set selectedPlayMode WORDS");
         host.Click("ButtonGenerateBoard");
 
         Assert.Equal(12, generator.lastGenLines);
         Assert.True(Engine.LiveComponents().OfType<WordfitBoardGenSquare>().Count() >= 20 * 3);
         Assert.Single(Engine.LiveComponents().OfType<WordfitBoardGenSquare>().Where(q => q.linkHintMark.activeSelf));
+        // The symbol board before leaves the real dictionary to the words board.
+        HashSet<string> english = new HashSet<string>(((TextAsset)Resources.Load("words_en")).text.Split('\n'));
+        Assert.All(generator.dictionaryWordsBySize.SelectMany(size => size), word => Assert.Contains(word, english));
     }
 
     [Fact]
     public void ABatchIsWrittenInTheFormatTheGameReads()
     {
-        OpenGenerator("EASY", "SYMBOLS");
+        OpenGenerator("HARD", "SYMBOLS");
         host.Run("set batchNumBoardsToGenerate 3");
         host.Run("set startingBoardNum 4");
         host.Click("ButtonGenerateBatch");
 
-        string[] headers = File.ReadAllLines(Path.Combine(folder, "boardheader_easy_symbols_en_1.txt"));
-        string[] words = File.ReadAllLines(Path.Combine(folder, "boardwords_easy_symbols_en_1.txt"));
+        string[] headers = File.ReadAllLines(Path.Combine(folder, "boardheader_hard_symbols_en_1.txt"));
+        string[] words = File.ReadAllLines(Path.Combine(folder, "boardwords_hard_symbols_en_1.txt"));
         Assert.Equal(new[] { "4", "5", "6" }, headers.Select(h => h.Split(';')[3]).ToArray());
         foreach (string header in headers)
         {
             string[] h = header.Split(';');
-            Assert.Equal("EASY;SYMBOLS;EN", string.Join(";", h.Take(3)));
+            Assert.Equal("HARD;SYMBOLS;EN", string.Join(";", h.Take(3)));
+            // The hard word limits, with no board shown before.
+            Assert.InRange(int.Parse(h[6]), 35, 400);
             Assert.NotEqual("LETTER", h[7]);
             string key = string.Join(";", h.Take(4)) + ";";
             Assert.Equal(int.Parse(h[6]), words.Count(w => w.StartsWith(key)));
         }
         Assert.All(words, w => Assert.Equal(10, w.Split(';').Length));
+        Assert.All(words, w => Assert.InRange(w.Split(';')[5].Length, 3, 5));
     }
 
     /// <summary>The crossword rules the game's grid needs, on boards of every difficulty.</summary>

@@ -26,6 +26,12 @@ public class MainMenuTests : GameTest
         Assert.DoesNotContain("[ads] banner shown", Printed);
         host.Click("ButtonLanguageLeft");
         Assert.Contains("[sound] button_press", Printed);
+
+        // A manager placed in a scene, awake before anyone asks for it, gets the managers too.
+        Engine.Reset();
+        new GameObject("PlacedManager", typeof(WordfitGameManager));
+        Assert.NotNull(Game.adsManager);
+        Assert.NotNull(Game.soundManager);
     }
 
     [Fact]

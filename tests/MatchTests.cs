@@ -112,6 +112,11 @@ public class MatchTests : GameTest
         host.Frames(30);
         Assert.NotNull(OnBar(GOV));
         Assert.Equal(1, Engine.LiveComponents().OfType<WordfitWordOnPanel>().Count(w => w.wordIndex == GOV));
+
+        // A touch that the system cancels ends the drag as a release does.
+        Drag(OnBar(GOV).Value, Square(0, 4), false);
+        host.Touch(TouchPhase.Canceled, Square(0, 4).x, Square(0, 4).y);
+        Assert.Null(MatchUI.currentDraggedFloatingWord);
     }
 
     [Fact]

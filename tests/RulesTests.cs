@@ -222,7 +222,7 @@ public class RulesTests : GameTest
 
         Game.prefsManager.SetAskedRateTheGameNow();
         Assert.False(Game.IsPendingRateTheGame());
-        PlayerPrefs.SetString("PREF_LAST_ASKED_RATE_GAME", DateTime.Now.AddDays(-4).ToString());
+        PlayerPrefs.SetString("PREF_LAST_ASKED_RATE_GAME", DateTime.Now.AddDays(-4).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Assert.True(Game.IsPendingRateTheGame());
 
         Game.prefsManager.SetHasRateFinished();
