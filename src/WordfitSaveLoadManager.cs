@@ -200,14 +200,15 @@ public class WordfitSaveLoadManager
 	
 	private string GetBoardFilenameForKey(bool isHeader, WordfitDifficultyType diffType, WordfitPlayModeType playMode, WordfitLanguageType langType)
 	{
-		// Resource names are lower-cased enum names, e.g. "boardheader_easy_words_en".
-		string resPathBoardHeaders = "boardheader_"+ diffType.ToString().ToLower()
-										+"_" + playMode.ToString().ToLower()
-										+"_" + langType.ToString().ToLower();
+		// Resource names are enum names lower-cased the invariant way, whatever the device's
+		// language, e.g. "boardheader_easy_words_en".
+		string resPathBoardHeaders = "boardheader_"+ diffType.ToString().ToLowerInvariant()
+										+"_" + playMode.ToString().ToLowerInvariant()
+										+"_" + langType.ToString().ToLowerInvariant();
 		
-		string resPathBoardWords = "boardwords_"+ diffType.ToString().ToLower()
-												+"_" + playMode.ToString().ToLower()
-												+"_" + langType.ToString().ToLower();
+		string resPathBoardWords = "boardwords_"+ diffType.ToString().ToLowerInvariant()
+												+"_" + playMode.ToString().ToLowerInvariant()
+												+"_" + langType.ToString().ToLowerInvariant();
 		
 		if(isHeader)
 		{

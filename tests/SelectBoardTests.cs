@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +41,12 @@ public class SelectBoardTests : GameTest
         Assert.Equal(Game.translationManager.GetSymbolGroupTypeName(header.symbolType), Element(1).linkTextCategory.text);
         Assert.Null(Element(3));
         Assert.False(Shown("ButtonNextPage"));
+
+        // A device in Turkish, where "I" lower-cases to a dotless i, finds the same board files.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+        try { Assert.NotNull(Game.saveLoadManager.ReadBoardHeader(1, WordfitDifficultyType.MEDIUM, WordfitPlayModeType.WORDS, WordfitLanguageType.EN)); }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
     }
 
     [Fact]
