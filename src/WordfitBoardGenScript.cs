@@ -297,7 +297,6 @@ public class WordfitBoardGenScript : MonoBehaviour {
 		
 		// A symbol dictionary does not count as a loaded language dictionary, so a later LETTER
 		// request loads the real one again.
-		currentLoadedDictionaryType = WordfitLanguageType.EN;
 		isLoadedDictionary = false;
 		
 		int countOfSymbols = GetCountOfSybolsOfType(boardSymbolType);
