@@ -175,30 +175,30 @@ public class WordfitDatabaseManager
         // real header is still read and then replaced.
         if (WordfitDebugOptions.IsDebugForceFakeMatchesCompletedForScreenshot() && boardNum <= 4)
         {
-            int fakeSaver = 0;
-            int fakeChallenger = 0;
+            int fakeCurrentTime = 0;
+            int fakeBestTime = 0;
             if (boardNum == 1)
             {
-                fakeSaver = 0;
-                fakeChallenger = 82;
+                fakeCurrentTime = 0;
+                fakeBestTime = 82;
 
             }
             else if (boardNum == 2)
             {
-                fakeSaver = 0;
-                fakeChallenger = 141;
+                fakeCurrentTime = 0;
+                fakeBestTime = 141;
             }
             else if (boardNum == 3)
             {
-                fakeSaver = 0;
-                fakeChallenger = 57;
+                fakeCurrentTime = 0;
+                fakeBestTime = 57;
             }
             else if (boardNum == 4)
             {
-                fakeSaver = 50;
-                fakeChallenger = 0;
+                fakeCurrentTime = 50;
+                fakeBestTime = 0;
             }
-            saveData = new WordfitRawBoardSave(boardDiff, boardPlayMode, boardLangType, boardNum, fakeSaver, fakeChallenger, null);            
+            saveData = new WordfitRawBoardSave(boardDiff, boardPlayMode, boardLangType, boardNum, fakeCurrentTime, fakeBestTime, null);            
         }
         
         //CLOSE

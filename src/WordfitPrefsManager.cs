@@ -51,7 +51,7 @@ public class WordfitPrefsManager
             refLangType = WordfitLanguageType.EN;
         }
 
-        string charDifficulty = refDifficulty.ToString();
+        string diffCode = refDifficulty.ToString();
         string refPlayModePart = "_" + refPlayMode.ToString();
         string refLangTypePart = "_" + refLangType.ToString();
         if (refPlayMode != WordfitPlayModeType.WORDS)
@@ -60,7 +60,7 @@ public class WordfitPrefsManager
             refLangTypePart = string.Empty;
         }
 
-        return PlayerPrefs.GetInt(this.PREF_BOARD_MIDDLE_ELEM_NUMBER_PREFIX + charDifficulty + refPlayModePart + refLangTypePart, 1);
+        return PlayerPrefs.GetInt(this.PREF_BOARD_MIDDLE_ELEM_NUMBER_PREFIX + diffCode + refPlayModePart + refLangTypePart, 1);
     }
 
     public void SetMiddleElementBoardNumber(int newMiddleElemNum, WordfitDifficultyType refDifficulty, WordfitPlayModeType refPlayMode, WordfitLanguageType refLangType)
@@ -70,14 +70,14 @@ public class WordfitPrefsManager
             refLangType = WordfitLanguageType.EN;
         }
 
-        string charDifficulty = refDifficulty.ToString();
+        string diffCode = refDifficulty.ToString();
         string refPlayModePart = "_" + refPlayMode.ToString();
         string refLangTypePart = "_" + refLangType.ToString();
         if (refPlayMode != WordfitPlayModeType.WORDS)
         {
             refLangTypePart = string.Empty;
         }
-        PlayerPrefs.SetInt(this.PREF_BOARD_MIDDLE_ELEM_NUMBER_PREFIX + charDifficulty + refPlayModePart + refLangTypePart, newMiddleElemNum);
+        PlayerPrefs.SetInt(this.PREF_BOARD_MIDDLE_ELEM_NUMBER_PREFIX + diffCode + refPlayModePart + refLangTypePart, newMiddleElemNum);
     }
 
     public bool IsMusicEnabled()
@@ -107,11 +107,10 @@ public class WordfitPrefsManager
         }
 
         TimeSpan interval = DateTime.Now.Subtract(tempLastDateTime);
-        double tempTotalHours = interval.TotalDays;
+        double tempTotalDays = interval.TotalDays;
 
-        // Truncates toward zero, so 2.9 days gives 2; the variable holds days even though its name
-        // says hours.
-        return (int)tempTotalHours;
+        // Truncates toward zero, so 2.9 days gives 2.
+        return (int)tempTotalDays;
     }
     
     public void SetAskedRateTheGameNow()

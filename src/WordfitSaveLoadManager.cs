@@ -81,7 +81,7 @@ public class WordfitSaveLoadManager
 		{
 			string[] bwsegments = boardLines[i].Split(';');
 			
-			string strColors = bwsegments[5];// bws[5] = string correct_word
+			string strCorrectWord = bwsegments[5];// bws[5] = string correct_word
 			string strStartLine = bwsegments[6];// bws[6] = int start_line
 			string strStartCol = bwsegments[7];// bws[7] = int start_col
 			string strIsHoriz = bwsegments[8];// bws[8] = int isHoriz = (1 or 0)
@@ -93,13 +93,13 @@ public class WordfitSaveLoadManager
 			int hintIndex = int.Parse(strHintIndex);
 			
 			// Word ids start at 1, in file order.
-			boardCorrectWords.Add (new WordfitRawBoardWord(boardDiff, playMode, langType, boardNum, i+1, strColors, startLine, startCol, isHoriz, hintIndex));
+			boardCorrectWords.Add (new WordfitRawBoardWord(boardDiff, playMode, langType, boardNum, i+1, strCorrectWord, startLine, startCol, isHoriz, hintIndex));
 		}
 		
 		return boardCorrectWords;
 	}
 	
-	// ================================================= CURAUTMATCH
+	// ================================================= CURRENT MATCH
 	
 	public void CreateMatch(int boardNum, WordfitDifficultyType boardDiff, WordfitPlayModeType boardPlayMode, WordfitLanguageType boardLangType)
 	{
