@@ -21,17 +21,17 @@ public class WordfitSelectBoardElement : MonoBehaviour
         this.bestTimeSeconds = bestTimeSeconds;
         this.hasOngoingMatch = hasOngoingMatch;
 
-        var touchHandler =  GameObject.Find("SelectBoardUIController").GetComponent<WordfitSelectBoardUIController>();
+        var selectBoardController =  GameObject.Find("SelectBoardUIController").GetComponent<WordfitSelectBoardUIController>();
 
         // Adjust button bg.
-        GetComponent<Image>().sprite = (hasOngoingMatch) ? touchHandler.linkBoardBookBkgOpen[(int) playModeType] : touchHandler.linkBoardBookBkgClosed[(int) playModeType];
+        GetComponent<Image>().sprite = (hasOngoingMatch) ? selectBoardController.linkBoardBookBkgOpen[(int) playModeType] : selectBoardController.linkBoardBookBkgClosed[(int) playModeType];
 
         // Pressed state.
         SpriteState spriteState;
         // A fresh SpriteState leaves the highlighted, selected and disabled sprites empty; only
         // the pressed sprite is set.
         spriteState = new SpriteState();
-        spriteState.pressedSprite = (hasOngoingMatch) ? touchHandler.linkBoardBookBkgOpenPressed[(int) playModeType] : touchHandler.linkBoardBookBkgClosedPressed[(int) playModeType];
+        spriteState.pressedSprite = (hasOngoingMatch) ? selectBoardController.linkBoardBookBkgOpenPressed[(int) playModeType] : selectBoardController.linkBoardBookBkgClosedPressed[(int) playModeType];
         GetComponent<Button>().spriteState = spriteState;
 
         // Contents.
@@ -53,7 +53,7 @@ public class WordfitSelectBoardElement : MonoBehaviour
     public void HandleClickedBoard() {
         // Looked up by name on each click instead of cached, so it follows whichever controller is
         // in the scene at that moment.
-        var touchHandler =  GameObject.Find("SelectBoardUIController").GetComponent<WordfitSelectBoardUIController>();
-        touchHandler.HandleClickedBoard(this.boardNumber);
+        var selectBoardController =  GameObject.Find("SelectBoardUIController").GetComponent<WordfitSelectBoardUIController>();
+        selectBoardController.HandleClickedBoard(this.boardNumber);
     }
 }

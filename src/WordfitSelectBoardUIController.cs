@@ -223,7 +223,7 @@ public class WordfitSelectBoardUIController : MonoBehaviour {
 		// Hard cap of 30 elements, even if the container is taller.
 		while (i < 30) {
 			i = i + 1;
-			GameObject refBoardElemInstance = GameObject.Instantiate(linkPrefabForBoardElement, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject refBoardElemInstance = GameObject.Instantiate(linkPrefabForBoardElement, Vector3.zero, Quaternion.identity);
 			refBoardElemInstance.name = "BoardElem_" + i;
 			refBoardElemInstance.transform.SetParent(linkContainerForBoards.transform, false);
 
@@ -334,7 +334,7 @@ public class WordfitSelectBoardUIController : MonoBehaviour {
 		// The small star stays invisible until the big star lands on it.
 		refBoardElem.linkStar.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 
-		// This is needed to guarantee the iScreenTransitionImageEffect mask will appear inside the screen
+		// This is needed to guarantee the ScreenTransitionImageEffect mask will appear inside the screen
 		// (some specs of the Unity 5.6 ScreenTransitionImageEffect don't handle orthogonal Canvas well)
 		linkCanvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
 		linkCanvas.GetComponent<Canvas>().worldCamera = Camera.main;
