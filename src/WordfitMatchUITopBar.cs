@@ -759,11 +759,11 @@ public class WordfitMatchUITopBar : MonoBehaviour
         }
 
         // Then, set the state (visible?) of the filter buttons accordingly
-        for (int i = 0; i <= 6; i++)
+        for (int i = 0; i <= (int)WordfitFilterType.SIZE_ALL; i++)
         {
             // last one is the "select all"; always visible.
             bool isButtonCurrentlyVisible = false;
-            if (i == 6)
+            if (i == (int)WordfitFilterType.SIZE_ALL)
             {
                 isButtonCurrentlyVisible = true;
             }
@@ -786,7 +786,7 @@ public class WordfitMatchUITopBar : MonoBehaviour
 
         // Finally, reset the state (on/off) of the buttons if they're not visible
         // This also ensures the sprite is being changed between enabled / disabled state
-        for (int i = 0; i <= 6; i++)
+        for (int i = 0; i <= (int)WordfitFilterType.SIZE_ALL; i++)
         {
             if (!GetFilterButtonByType((WordfitFilterType)i).gameObject.activeSelf)
             {
@@ -851,9 +851,9 @@ public class WordfitMatchUITopBar : MonoBehaviour
     public void SetSelectedFilterAll()
     {
         bool hasActiveChange = false;
-        for (int x = 0; x <= 6; x++)
+        for (int x = 0; x <= (int)WordfitFilterType.SIZE_ALL; x++)
         {
-            if (x < 6)
+            if (x < (int)WordfitFilterType.SIZE_ALL)
             {
                 if (this.filterButtonStates[x])
                 {
@@ -874,9 +874,9 @@ public class WordfitMatchUITopBar : MonoBehaviour
             return;
         }
 
-        for (int i = 0;i <= 6; i++)
+        for (int i = 0;i <= (int)WordfitFilterType.SIZE_ALL; i++)
         {
-            if (i < 6)
+            if (i < (int)WordfitFilterType.SIZE_ALL)
             {
                 this.filterButtonStates[i] = false;
             }
@@ -893,7 +893,7 @@ public class WordfitMatchUITopBar : MonoBehaviour
     /// </summary>
     public void SetSingleFilterEnabledDueToWordSelected(int wordSize)
     {
-        for (int i = 0;i <= 6; i++)
+        for (int i = 0;i <= (int)WordfitFilterType.SIZE_ALL; i++)
         {
             this.filterButtonStates[i] = false;
         }
