@@ -405,8 +405,7 @@ public class WordfitMatchUIScript : MonoBehaviour
     /// </summary>
     private void UpdateContinueShowingWordPreviewIfDragging()
     {
-        if ( currentDraggedFloatingWord != null) { }
-        else { return; }
+        if ( currentDraggedFloatingWord == null) { return; }
 
         ShowDraggedWordPreviewNearPosition(lastDragCanvasPosition);
     }
@@ -465,8 +464,8 @@ public class WordfitMatchUIScript : MonoBehaviour
         // this gives the percentage of the screen height before and after the main canvas where the top or bottom panel stop to get out the screen limits
         // here we can acquire the distance relative to the screen height, so we multiply it by the current final screen height, wich is OrthographicSize * 2.0f;
         // if percentTopArea + percent BottomArea > 0, the final camera position will be above center (positive y).
-        float absoluteShiftYCameraInPercent = (finalGridTopAreaPlusBlockedFactor + finalGridBottomAreaPlusBlockedFactor) * (2.0f * Camera.main.orthographicSize);
-        Camera.main.transform.position = new Vector3(0, absoluteShiftYCameraInPercent, Camera.main.transform.position.z);
+        float absoluteShiftYCamera = (finalGridTopAreaPlusBlockedFactor + finalGridBottomAreaPlusBlockedFactor) * (2.0f * Camera.main.orthographicSize);
+        Camera.main.transform.position = new Vector3(0, absoluteShiftYCamera, Camera.main.transform.position.z);
     }
 
     /// <summary>
@@ -489,7 +488,7 @@ public class WordfitMatchUIScript : MonoBehaviour
         float gridAreaFreeFactor = 1.0f - (blockedTopAreaFactor + blockedBottomAreaFactor);
 
         const float tilePaddingFactor = 1.05f;
-        float screenWidthOnHeightOneFactor = (float)Screen.width / (float)Screen.height;
+        float screenWidthOnHeightOneFactor = (float)Screen.width / Screen.height;
 
         // Size needed so all columns fit the width: half the column count divided by the aspect,
         // plus 5% padding. For 10 columns at aspect 0.5625, that is 10 * 0.5 / 0.5625 * 1.05 ≈
@@ -547,7 +546,7 @@ public class WordfitMatchUIScript : MonoBehaviour
                 float posX = wordGame.currentMatch.ConvertGridColToWorldX(squareCol);
                 float posY = wordGame.currentMatch.ConvertGridLineToWorldY(squareLine);
 
-                GameObject tileObj = (GameObject)Instantiate(linkPrefabForWorldSquare, Vector3.zero, Quaternion.identity);
+                GameObject tileObj = Instantiate(linkPrefabForWorldSquare, Vector3.zero, Quaternion.identity);
                 tileObj.name = "WorldSquare_Line" + squareLine + "_Col" + squareCol;
                 tileObj.transform.SetParent(linkWorldSquareGrid.transform, false);
 

@@ -125,7 +125,7 @@ public class WordfitMatchUITouchHandler : MonoBehaviour {
 
         // Positive when the finger moved down in world space; the sign matters for the
         // swipe-versus-drag test below, while the threshold test uses its absolute value.
-        var currentScreenPositionDelta = (mTouchStartWorldPos.y - mTouchCurrentWorldPos.y);
+        var currentWorldYDelta = (mTouchStartWorldPos.y - mTouchCurrentWorldPos.y);
         var currentWorldXDelta = System.Math.Abs(mTouchCurrentWorldPos.x - mTouchStartWorldPos.x);
         var wordAreaTopmostY = linkMatchUIScript.GetWordAreaTopmostY();
         // Screen y grows upward, so "inside top panel" means at or below the topmost y the UI
@@ -139,7 +139,7 @@ public class WordfitMatchUITouchHandler : MonoBehaviour {
             bool isHorizontalSwiping = System.Math.Abs(mTouchCurrentScreenPos.x - mTouchStartScreenPos.x) > neededHSwipeMovement;
             if (isHorizontalSwiping && mTouchStartScreenPos.y <= wordAreaTopmostY && mTouchCurrentScreenPos.y <= wordAreaTopmostY) {
                 // User swiped horizontally - check if not gonna cfonflict with the "free dragging" we might wanna do
-                if (currentScreenPositionDelta * 1.5f > currentWorldXDelta) {
+                if (currentWorldYDelta * 1.5f > currentWorldXDelta) {
                     return;
                 }
                 mDragMode = WordfitDragMode.DRAGGING_TOP_WORDS_PANEL;
@@ -154,7 +154,7 @@ public class WordfitMatchUITouchHandler : MonoBehaviour {
             // To avoid problems with the start drags receiving slightly offset values and whatnot,
             //  we create a buffer zone of few pixels/units needed to start dragging something.
             // Don't bother if it hasn't moved enough, either vertically or horizontally.
-            if (System.Math.Abs(currentScreenPositionDelta) < 0.5f && currentWorldXDelta < 0.5f) {
+            if (System.Math.Abs(currentWorldYDelta) < 0.5f && currentWorldXDelta < 0.5f) {
                 return;
             }
 
@@ -236,20 +236,20 @@ public class WordfitMatchUITouchHandler : MonoBehaviour {
         }
     }
 
-    private void HandleSingleClickOnTopBarUI(int refTopBardWordIndex) {
+    private void HandleSingleClickOnTopBarUI(int refTopBarWordIndex) {
         // Only touches that began over a canvas element count as taps on the top panel; grid taps
         // are handled by the world handler, and exactly one of the two paths proceeds.
         if (!mTouchStartUnderUIElement) {
             return;
         }
-        if (refTopBardWordIndex < 0) {
+        if (refTopBarWordIndex < 0) {
             linkMatchUIScript.ResetSelectedGridSlot();
             return;
         }
 
         // Try to place the clicked word on selected grid slot.
         bool sendFailedSoundIfApplicable = linkMatchUIScript.currentClickedSlotIndex >= 0;
-        if (linkMatchUIScript.TryToPlaceWordOnSelectedSlot(refTopBardWordIndex)) {
+        if (linkMatchUIScript.TryToPlaceWordOnSelectedSlot(refTopBarWordIndex)) {
             sendFailedSoundIfApplicable = false;
         }
         if (sendFailedSoundIfApplicable) {

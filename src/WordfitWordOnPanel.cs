@@ -32,7 +32,7 @@ public class WordfitWordOnPanel : MonoBehaviour {
             // past 'J' map beyond the digits, e.g. 'K' to ':'.
             char[] changedNumber = originalWordText.ToCharArray();
             for (int i = 0; i < originalWordText.Length; ++i) {
-                int originalVal = ((int) originalWordText[i]) - 65;
+                int originalVal = originalWordText[i] - 65;
                 changedNumber[i] = (char) (48 + originalVal);
             }
             GetComponentInChildren<Text>().text = new string(changedNumber);
@@ -63,7 +63,7 @@ public class WordfitWordOnPanel : MonoBehaviour {
         for (int i = 0; i < originalWordText.Length; ++i) {
             // Zero-based letter index: 'A' is 0; the same index scheme the grid squares use for
             // sprites.
-            int originalVal = ((int) originalWordText[i]) - 65;
+            int originalVal = originalWordText[i] - 65;
             Sprite spriteForThis = linkMatchUI.GetSpriteForLetter(originalVal, false, boardSymbolType);
             GameObject newLetterImage = new GameObject();
             newLetterImage.name = "Symbol_" + wordIndex + "_" + i;

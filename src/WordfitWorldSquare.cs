@@ -359,10 +359,10 @@ public class WordfitWorldSquare : MonoBehaviour {
             if (timeElapsed >= 0) {
                 currentAlpha = timeElapsed / animDelay;
             }
-            refImage.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, currentAlpha);
+            refImage.color = new Color(1, 1, 1, currentAlpha);
             yield return null;
         }
-        refImage.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
+        refImage.color = new Color(1, 1, 1, 1);
     }
 
     // Called by the hint system - resets the currently used highlighting in any square (e.g. the 'fadeout' used by the hints and the other hint messages), keeping a drag highlight
