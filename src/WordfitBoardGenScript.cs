@@ -191,7 +191,7 @@ public class WordfitBoardGenScript : MonoBehaviour {
 	
 	void AdjustCameraZoom(float blockedTopAreaFactor, float blockedBottomAreaFactor) {
 		float areaFor3dBoardAvailable = 1f - (blockedTopAreaFactor + blockedBottomAreaFactor);
-		float screenAspectRatio = (float)Screen.width / (float)Screen.height;
+		float screenAspectRatio = (float)Screen.width / Screen.height;
 
 		// Half the column count, divided by the aspect ratio, is the orthographic half-height
 		// needed to fit the width, plus 5% margin; e.g. 9 columns at 16:9 gives 9*0.5/1.78*1.05 ≈
@@ -299,26 +299,26 @@ public class WordfitBoardGenScript : MonoBehaviour {
 		// request loads the real one again.
 		isLoadedDictionary = false;
 		
-		int countOfSymbols = GetCountOfSybolsOfType(boardSymbolType);
+		int countOfSymbols = GetCountOfSymbolsOfType(boardSymbolType);
 
 		HashSet<string> unaccentedWordsSet = new HashSet<string>();		
 		float startTime = Time.realtimeSinceStartup;
 
-        int SYMBOLS__AMOUNT_SIZE3_2 = 157;
-        int SYMBOLS__AMOUNT_SIZE4_3 = 730;
-        int SYMBOLS__AMOUNT_SIZE5_4 = 805;
-        int SYMBOLS__AMOUNT_SIZE6_5 = 886;
-        int SYMBOLS__AMOUNT_SIZE7_6 = 814;
-        int SYMBOLS__AMOUNT_SIZE8_7 = 646;
-        int SYMBOLS__AMOUNT_SIZE9_8 = 225;
-        int SYMBOLS__AMOUNT_SIZE10_9 = 120;
+        int SYMBOLS_AMOUNT_SIZE3 = 157;
+        int SYMBOLS_AMOUNT_SIZE4 = 730;
+        int SYMBOLS_AMOUNT_SIZE5 = 805;
+        int SYMBOLS_AMOUNT_SIZE6 = 886;
+        int SYMBOLS_AMOUNT_SIZE7 = 814;
+        int SYMBOLS_AMOUNT_SIZE8 = 646;
+        int SYMBOLS_AMOUNT_SIZE9 = 225;
+        int SYMBOLS_AMOUNT_SIZE10 = 120;
 
         // Indexed by word size: entries 3 to 10 hold how many distinct random words of each length
         // to build, and sizes 0 to 2 and 11 get none.
         int[] targetSizes = new int[12] {
             0,0,0,
-            SYMBOLS__AMOUNT_SIZE3_2, SYMBOLS__AMOUNT_SIZE4_3, SYMBOLS__AMOUNT_SIZE5_4, SYMBOLS__AMOUNT_SIZE6_5,
-            SYMBOLS__AMOUNT_SIZE7_6, SYMBOLS__AMOUNT_SIZE8_7, SYMBOLS__AMOUNT_SIZE9_8, SYMBOLS__AMOUNT_SIZE10_9,
+            SYMBOLS_AMOUNT_SIZE3, SYMBOLS_AMOUNT_SIZE4, SYMBOLS_AMOUNT_SIZE5, SYMBOLS_AMOUNT_SIZE6,
+            SYMBOLS_AMOUNT_SIZE7, SYMBOLS_AMOUNT_SIZE8, SYMBOLS_AMOUNT_SIZE9, SYMBOLS_AMOUNT_SIZE10,
             0
         };
 
@@ -357,7 +357,7 @@ public class WordfitBoardGenScript : MonoBehaviour {
 		return new string(res);
 	}
 
-	int GetCountOfSybolsOfType(WordfitBoardSymbolType boardSymbolType) {
+	int GetCountOfSymbolsOfType(WordfitBoardSymbolType boardSymbolType) {
 		switch (boardSymbolType) {
 			case WordfitBoardSymbolType.LETTER:
 				return 26;
@@ -416,10 +416,10 @@ public class WordfitBoardGenScript : MonoBehaviour {
 		HashSet<string> unaccentedWordsSet = new HashSet<string>();
 		
 		for(int t=0; t<dictionaryWords.Length; t++) {
-			string resWordAccented = WordfitUtil.RemoveAccentsDiacritics(dictionaryWords[t]);
+			string resWordUnaccented = WordfitUtil.RemoveAccentsDiacritics(dictionaryWords[t]);
 			// Two words that differ only by accents would become the same word on the board, so
 			// the dictionary must not hold both.
-			if (!unaccentedWordsSet.Add(resWordAccented)) {
+			if (!unaccentedWordsSet.Add(resWordUnaccented)) {
 				throw new Exception("Dictionary: duplicated word!!! " + dictionaryWords[t]);
 			}
 		}
@@ -428,7 +428,7 @@ public class WordfitBoardGenScript : MonoBehaviour {
 	}
 
 	public int ConvertLetterToElementId(char letter) {
-		return (int) (letter - 'A');
+		return letter - 'A';
 	}
 	
 	public void AdjustWordSizeAndHintsFromDifficulty() {
@@ -482,10 +482,10 @@ public class WordfitBoardGenScript : MonoBehaviour {
 		while(numTriesFailed++ < 10000) {
 			// The upper bound of Random.Range with ints is exclusive, hence +1 so maxWordSize
 			// itself can be chosen.
-			int randomDictionaryIndex = UnityEngine.Random.Range(minWordSize, maxWordSize+1);
+			int randomWordSize = UnityEngine.Random.Range(minWordSize, maxWordSize+1);
 			// An empty bucket for the chosen size makes the inner Range return 0 and the indexer
 			// throw.
-			string randomWord = dictionaryWordsBySize[randomDictionaryIndex][UnityEngine.Random.Range(0, dictionaryWordsBySize[randomDictionaryIndex].Count)];
+			string randomWord = dictionaryWordsBySize[randomWordSize][UnityEngine.Random.Range(0, dictionaryWordsBySize[randomWordSize].Count)];
 			
 			if (randomWord.Length < minWordSize || randomWord.Length > maxWordSize) {
 				Debug.Log("BUG!! SIZE");
@@ -499,13 +499,13 @@ public class WordfitBoardGenScript : MonoBehaviour {
 	}
 	
 	WordfitBoardGenSquare InstantiateSquare(int squareLine, int squareCol) {		
-		float worldCol = ConvertGridColToWorldX(squareCol);
-		float worldLine = ConvertGridLineToWorldY(squareLine);
+		float worldX = ConvertGridColToWorldX(squareCol);
+		float worldY = ConvertGridLineToWorldY(squareLine);
 		
 		GameObject goSquare = Instantiate(linkPrefabForSquare, Vector3.zero, Quaternion.identity);
 		goSquare.name = "Square" + squareLine + "_Col" + squareCol;
 		goSquare.transform.SetParent(linkWorldSquareGrid.transform, false);
-		goSquare.transform.localPosition = new Vector3(worldCol, worldLine, 0);
+		goSquare.transform.localPosition = new Vector3(worldX, worldY, 0);
 		goSquare.GetComponent<WordfitBoardGenSquare>().ResetSquare();
 		
 		return goSquare.GetComponent<WordfitBoardGenSquare>();
