@@ -55,7 +55,7 @@ public class WordfitGameManager : MonoBehaviour
             lock (_lock) // let's do this, nice n safe...
             {
                 // and another _instance check for extra safety
-                if ((_instance == null))
+                if (_instance == null)
                 {
                     GameObject singletonObject = new GameObject();
 
@@ -210,8 +210,8 @@ public class WordfitGameManager : MonoBehaviour
         }
 
         //if asked before and too soon, no
-        if ((this.prefsManager.GetNumTimesAskedForRate() >= 1
-                && this.prefsManager.GetDaysSinceLastRateTheGame() < DAYS_BETWEEN_RATES))
+        if (this.prefsManager.GetNumTimesAskedForRate() >= 1
+                && this.prefsManager.GetDaysSinceLastRateTheGame() < DAYS_BETWEEN_RATES)
         {
             return false;
         }

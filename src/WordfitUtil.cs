@@ -30,10 +30,7 @@ public class WordfitUtil {
 		String normalizedString = text.Normalize(NormalizationForm.FormD);
 		StringBuilder stringBuilder = new StringBuilder();
 
-		char c;
-		foreach (char t in normalizedString) {
-			c = t;
-
+		foreach (char c in normalizedString) {
 			UnicodeCategory refCategory = CharUnicodeInfo.GetUnicodeCategory(c);
 			if (refCategory != UnicodeCategory.NonSpacingMark) {	// Removes diacritics/accents
 				stringBuilder.Append(c);
