@@ -251,9 +251,9 @@ public class WordfitMatchUIScript : MonoBehaviour
         }
         
         // Play random square background animation
-        for (int n_random_listIndex = 0; n_random_listIndex < allWordsIndexList.Count; n_random_listIndex++)
+        for (int shuffledListIndex = 0; shuffledListIndex < allWordsIndexList.Count; shuffledListIndex++)
         {
-            int wordSlotIndex = allWordsIndexList[n_random_listIndex];
+            int wordSlotIndex = allWordsIndexList[shuffledListIndex];
             WordfitGridSlot refSlot = wordGame.currentMatch.gridSlots[wordSlotIndex];
 
             for ( int slotChar = 0; slotChar < refSlot.wordSize; slotChar++ ) {
