@@ -147,8 +147,9 @@ public class WordfitBoardGenScript : MonoBehaviour {
 		// Scans ids from 1 upward until neither the header nor the words file exists for that id,
 		// so both files of one batch share the same number.
 		while(true) {
-			string filenameHeader = "/boardheader_" + selectedDiffType.ToString().ToLowerInvariant() + "_" + selectedPlayMode.ToString().ToLowerInvariant() + "_" + selectedLangType.ToString().ToLowerInvariant() + "_" + fileId + ".txt" ;
-			string filenameWords = "/boardwords_" + selectedDiffType.ToString().ToLowerInvariant() + "_" + selectedPlayMode.ToString().ToLowerInvariant() + "_" + selectedLangType.ToString().ToLowerInvariant() + "_" + fileId + ".txt";
+			// The game's resource name for these boards, numbered.
+			string filenameHeader = "/" + WordfitSaveLoadManager.GetBoardFilenameForKey(true, selectedDiffType, selectedPlayMode, selectedLangType) + "_" + fileId + ".txt" ;
+			string filenameWords = "/" + WordfitSaveLoadManager.GetBoardFilenameForKey(false, selectedDiffType, selectedPlayMode, selectedLangType) + "_" + fileId + ".txt";
 			fileId++;
 
 			if (File.Exists(Application.persistentDataPath + filenameHeader)) {

@@ -198,7 +198,7 @@ public class WordfitSaveLoadManager
 		return boardLines;
 	}
 	
-	private string GetBoardFilenameForKey(bool isHeader, WordfitDifficultyType diffType, WordfitPlayModeType playMode, WordfitLanguageType langType)
+	public static string GetBoardFilenameForKey(bool isHeader, WordfitDifficultyType diffType, WordfitPlayModeType playMode, WordfitLanguageType langType)
 	{
 		// Resource names are enum names lower-cased the invariant way, whatever the device's
 		// language, e.g. "boardheader_easy_words_en".
